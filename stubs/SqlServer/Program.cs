@@ -140,16 +140,14 @@ namespace GridView_Zallanor.Stubs
                 else if (BitConverter.ToUInt16(msg, p) == 0xFFFF)
                 {
                     // nvarchar(max): valor em blocos (PLP) terminados por um bloco de tamanho zero
-                    p += 7;
-                    var texto = new MemoryStream();
-                    bool nulo = BitConverter.ToUInt64(msg, p) == ulong.MaxValue;
-                    for (p += 8; !nulo; p += 4 + BitConverter.ToInt32(msg, p))
+                    p += 15;
+                    if (BitConverter.ToUInt64(msg, p - 8) != ulong.MaxValue)
                     {
-                        if (BitConverter.ToInt32(msg, p) == 0) break;
-                        texto.Write(msg, p + 4, BitConverter.ToInt32(msg, p));
+                        var texto = new MemoryStream();
+                        for (int n; (n = BitConverter.ToInt32(msg, p)) > 0; p += 4 + n) texto.Write(msg, p + 4, n);
+                        p += 4;
+                        valor = Encoding.Unicode.GetString(texto.ToArray());
                     }
-                    p += nulo ? 0 : 4;
-                    if (!nulo) valor = Encoding.Unicode.GetString(texto.ToArray());
                 }
                 else
                 {
