@@ -137,8 +137,10 @@ namespace GridView_Zallanor
                 // Preenche a combobox com todos os cursos existentes na tabela Alunos do banco de dados
                 cmbCurso.DataSource = aluno.SelecionarCursos();
                 // This list is built from the cursoid values already stored in Alunos, so a course
-                // with no students yet cannot be chosen here.
+                // with no students yet cannot be chosen here; while Alunos is empty, course 1 is
+                // offered so that the first student can be added.
                 cmbCurso.DataBind();
+                if (cmbCurso.Items.Count == 0) cmbCurso.Items.Add("1");
             }
         }
 

@@ -152,7 +152,8 @@ namespace GridView_Zallanor.Tests
     }
 
     /// <summary>
-    /// Num site novo, exclui todos os alunos: a grid mostra a mensagem em toda a linha e ainda o rodapé.
+    /// Num site novo, exclui todos os alunos: a grid mostra a mensagem em toda a linha e ainda o rodapé,
+    /// que inclui o primeiro aluno.
     /// </summary>
     public class SemAlunos : IClassFixture<Site>
     {
@@ -171,6 +172,8 @@ namespace GridView_Zallanor.Tests
                 html = site.Postar(html, Regex.Match(html, "__doPostBack\\(&#39;([^&]+)&#39;,&#39;&#39;\\)\">Excluir<").Groups[1].Value);
             Assert.Contains("<td colspan=\"6\">Registro não encontrado !</td>", html);
             Assert.Contains("$txtNovoNome\"", html);
+            string primeiro = site.Postar(html, "", ("txtNovoNome", "Gabriel Alves"), ("txtNovoEMail", "gabriel@escola.br"), ("btnNovo", "Novo"));
+            Assert.Matches("<td>\\d+</td><td>Gabriel Alves</td><td>gabriel@escola.br</td><td>M</td><td>1</td>", primeiro);
         }
     }
 }
