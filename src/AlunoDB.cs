@@ -29,24 +29,28 @@ namespace GridView_Zallanor
                                    "Values (@nome , @email, @sexo, @cursoid)";
                 // Cria uma instancia de objeto SqlConnection chamada cnn e atribui o valor da sua string
                 SqlConnection cnn = new SqlConnection(cnstr);
-                // Abre a conexão com o banco de dados
-                cnn.Open();
-                // Cria um objeto do tipo SqlCommand passando para ele o SQL e a conexão com o banco de dados
-                SqlCommand cmd = new SqlCommand(insertSql, cnn);
-                // The ?? fallback never applies here, because the guard above already compared
-                // these values to an empty string. A null still passes that guard, though, since
-                // null is not equal to string.Empty.
-                cmd.Parameters.AddWithValue("@nome", nome ?? string.Empty);
-                cmd.Parameters.AddWithValue("@email", email ?? string.Empty);
-                cmd.Parameters.AddWithValue("@sexo", sexo ?? string.Empty);
-                cmd.Parameters.AddWithValue("@cursoid", cursoid);
-                // Executa o SQL salvo na variável insertSql
-                cmd.ExecuteNonQuery();
-                // Fecha o banco de dados
-                cnn.Close();
-                // An exception thrown by Open or ExecuteNonQuery skips the Close and Dispose calls
-                // in every method of this class.
-                cnn.Dispose();
+                try
+                {
+                    // Abre a conexão com o banco de dados
+                    cnn.Open();
+                    // Cria um objeto do tipo SqlCommand passando para ele o SQL e a conexão com o banco de dados
+                    SqlCommand cmd = new SqlCommand(insertSql, cnn);
+                    // The ?? fallback never applies here, because the guard above already compared
+                    // these values to an empty string. A null still passes that guard, though, since
+                    // null is not equal to string.Empty.
+                    cmd.Parameters.AddWithValue("@nome", nome ?? string.Empty);
+                    cmd.Parameters.AddWithValue("@email", email ?? string.Empty);
+                    cmd.Parameters.AddWithValue("@sexo", sexo ?? string.Empty);
+                    cmd.Parameters.AddWithValue("@cursoid", cursoid);
+                    // Executa o SQL salvo na variável insertSql
+                    cmd.ExecuteNonQuery();
+                }
+                finally
+                {
+                    // Fecha o banco de dados
+                    cnn.Close();
+                    cnn.Dispose();
+                }
             }
         }
 
@@ -88,24 +92,30 @@ namespace GridView_Zallanor
                                "nome=@nome, email = @email, sexo=@sexo, cursoid = @cursoid Where alunoid =@alunoid";
             // Cria uma instancia de objeto SqlConnection chamada cnn e atribui o valor da sua string
             SqlConnection cnn = new SqlConnection(cnstr);
-            // Abre a conexão com o banco de dados
-            cnn.Open();
-            // Cria um objeto do tipo SqlCommand passando para ele o SQL de atualização e a conexão com o banco de dados
-            SqlCommand cmd = new SqlCommand(updateSql, cnn);
-            // Parameters are created with AddWithValue, so their SQL types are inferred from the
-            // .NET values, which means strings are sent as nvarchar.
-            cmd.Parameters.AddWithValue("@nome", nome ?? string.Empty);
-            cmd.Parameters.AddWithValue("@email", email ?? string.Empty);
-            cmd.Parameters.AddWithValue("@sexo", sexo ?? string.Empty);
-            cmd.Parameters.AddWithValue("@cursoid", cursoid);
-            // When no row has this alunoid, the update touches zero rows and fails silently,
-            // because the count from ExecuteNonQuery is ignored.
-            cmd.Parameters.AddWithValue("@alunoid", alunoid);
-            // Executa o SQL
-            cmd.ExecuteNonQuery();
-            // Fecha o banco de dados
-            cnn.Close();
-            cnn.Dispose();
+            try
+            {
+                // Abre a conexão com o banco de dados
+                cnn.Open();
+                // Cria um objeto do tipo SqlCommand passando para ele o SQL de atualização e a conexão com o banco de dados
+                SqlCommand cmd = new SqlCommand(updateSql, cnn);
+                // Parameters are created with AddWithValue, so their SQL types are inferred from the
+                // .NET values, which means strings are sent as nvarchar.
+                cmd.Parameters.AddWithValue("@nome", nome ?? string.Empty);
+                cmd.Parameters.AddWithValue("@email", email ?? string.Empty);
+                cmd.Parameters.AddWithValue("@sexo", sexo ?? string.Empty);
+                cmd.Parameters.AddWithValue("@cursoid", cursoid);
+                // When no row has this alunoid, the update touches zero rows and fails silently,
+                // because the count from ExecuteNonQuery is ignored.
+                cmd.Parameters.AddWithValue("@alunoid", alunoid);
+                // Executa o SQL
+                cmd.ExecuteNonQuery();
+            }
+            finally
+            {
+                // Fecha o banco de dados
+                cnn.Close();
+                cnn.Dispose();
+            }
         }
 
         // Método para excluir um determinado aluno do banco de dados
@@ -115,17 +125,23 @@ namespace GridView_Zallanor
             string deleteSql = "Delete Alunos Where alunoid=" + alunoid;
             // Cria uma instancia de objeto SqlConnection chamada cnn e atribui o valor da sua string
             SqlConnection cnn = new SqlConnection(cnstr);
-            // Abre a conexão com o banco de dados
-            cnn.Open();
-            // Cria um objeto do tipo SqlCommand passando para ele o SQL de deleção e a conexão com o banco de dados
-            SqlCommand cmd = new SqlCommand(deleteSql, cnn);
-            // Executa o SQL
-            cmd.ExecuteNonQuery();
-            // Fecha o banco de dados
-            cnn.Close();
-            // The connection is released after the single DELETE; alunoid is an int, so the
-            // concatenated SQL only ever contains digits and a possible minus sign.
-            cnn.Dispose();
+            try
+            {
+                // Abre a conexão com o banco de dados
+                cnn.Open();
+                // Cria um objeto do tipo SqlCommand passando para ele o SQL de deleção e a conexão com o banco de dados
+                SqlCommand cmd = new SqlCommand(deleteSql, cnn);
+                // Executa o SQL
+                cmd.ExecuteNonQuery();
+            }
+            finally
+            {
+                // Fecha o banco de dados
+                cnn.Close();
+                // The connection is released after the single DELETE; alunoid is an int, so the
+                // concatenated SQL only ever contains digits and a possible minus sign.
+                cnn.Dispose();
+            }
         }
 
         #endregion
