@@ -58,13 +58,13 @@ namespace GridView_Zallanor
         public DataTable SelecionarAlunos()
         {
             // Criando a instrução SQL
-            string descspsql = "Select * From Alunos";
+            string selectSql = "Select * From Alunos";
             // Criando o DataAdapter baseado no SQL anterior e na variável cnstr
-            SqlDataAdapter adpsp = new SqlDataAdapter(descspsql, cnstr);
+            SqlDataAdapter adapter = new SqlDataAdapter(selectSql, cnstr);
             // Declara uma variável para receber os dados recuperados (um DataTabel)
             var res = new DataTable();
             // Preenche a variável local retornando o resultado do SQL
-            adpsp.Fill(res);
+            adapter.Fill(res);
             // Retorna o resultado
             return res;
         }
@@ -73,13 +73,13 @@ namespace GridView_Zallanor
         public DataTable SelecionarCursos()
         {
             // Criando a instrução SQL
-            string descspsql = "Select Distinct cursoid From Alunos";
+            string selectSql = "Select Distinct cursoid From Alunos";
             // Criando o DataAdapter baseado no SQL anterior e na variável cnstr
-            SqlDataAdapter adpsp = new SqlDataAdapter(descspsql, cnstr);
+            SqlDataAdapter adapter = new SqlDataAdapter(selectSql, cnstr);
             // Declara uma variável para receber os dados recuperados (um DataTabel)
             var res = new DataTable();
             // Preenche a variável local retornando o resultado do SQL
-            adpsp.Fill(res);
+            adapter.Fill(res);
             // Retorna o resultado
             return res;
         }
